@@ -57,14 +57,12 @@ namespace KBpMarakBD
                 returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (returnValue == null) ? DBNull.Value : returnValue;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                // A timeout is retried the same way, so if the first call did reach the server the
-                // delta may be applied twice.
+                // After a timeout the first call may have reached the server, so the channel is
+                // rebuilt but the delta is not sent again: it could be applied twice.
                 InicializaServer();
-                
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (returnValue == null) ? DBNull.Value : returnValue;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -279,23 +277,25 @@ namespace KBpMarakBD
         {
             this.Set_Appserver(g_valueA, g_valueB);
 
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // ProgramLogin reports a communication error or timeout as 0 with out data 0, so that
+            // failure is thrown too and no retry goes ahead on a broken channel.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
-                // ProgramLogin returns 0 on a communication error or timeout, so a login that
-                // fails for those reasons is not thrown here and the retry still goes ahead.
                 throw new COMException(g_Txterror);
             }
         }
 
         /// <summary>
-        /// Replaces the channel without closing the old one. The two values are kept so
+        /// Replaces the channel and aborts the old one. The two values are kept so
         /// InicializaServer can reconnect with them.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IKBpMarakWCF anterior = com;
             com = new ServiceWrapper<IKBpMarakWCF>(valueA, valueB).Channel;
+            if (anterior != null) ((IClientChannel)anterior).Abort();
         }
 
         #region Metodos
@@ -542,17 +542,11 @@ namespace KBpMarakBD
 
                 return returnValue;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The statement may already have run on the server, so it is not sent again.
                 InicializaServer();
-                object[] datain;
-                datain = (object[])pDataIN;
-                object[] dataout;
-                int returnValue = com.EjecutarSQL(datain, out dataout, out pStError);
-                pDataOUT = dataout;
-
-                return returnValue;
-
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -564,7 +558,7 @@ namespace KBpMarakBD
         #region Metodos para desechar objetos utilizados
         /// <summary>
         /// Only the most recent channel is closed; channels replaced by earlier Set_Appserver calls
-        /// are not touched here.
+        /// were already aborted there.
         /// </summary>
         public void Dispose()
         {

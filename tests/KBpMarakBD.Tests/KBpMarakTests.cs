@@ -193,7 +193,11 @@ namespace KBpMarakBD.Tests
 
             object param = "";
             Assert.Equal("1;Ana", lee.AS_GetRecords("Reconexion", -1, out n, 0, "", ref param, ref owner));
+            // A timeout reconnects, but an update or a statement is not sent twice.
+            Assert.Throws<COMException>(() => actualiza.AS_ApplyUpdates("Reconexion", "2;Luis", 0, out n, ref owner));
             Assert.Equal(DBNull.Value, actualiza.AS_ApplyUpdates("Reconexion", "2;Luis", 0, out n, ref owner));
+            Assert.Equal("1;Ana\n2;Luis", lee.AS_GetRecords("Reconexion", -1, out n, 0, "", ref param, ref owner));
+            Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             Assert.Throws<COMException>(() => ejecuta.AS_Execute("Reconexion", "", ref param, ref owner));
             Assert.Throws<COMException>(() => generico.Generic(new object[] { "a" }, out salida));
