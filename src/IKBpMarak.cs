@@ -11,7 +11,7 @@ namespace KBpMarakBD
     [ComVisible(true)]
     public interface IKBpMarak
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         /// <summary>
         /// Also records the login input so it can be replayed after a reconnect.
         /// </summary>

@@ -23,7 +23,7 @@ namespace KBpMarakBD
         string g_Txterror;
         object g_data_in, g_data_out;
 
-        string g_valueA, g_valueB;
+        string g_servidor, g_puerto;
         #endregion 
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -275,7 +275,7 @@ namespace KBpMarakBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
 
             // ProgramLogin reports a communication error or timeout as 0 with out data 0, so that
             // failure is thrown too and no retry goes ahead on a broken channel.
@@ -289,12 +289,12 @@ namespace KBpMarakBD
         /// Replaces the channel and aborts the old one. The two values are kept so
         /// InicializaServer can reconnect with them.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             IKBpMarakWCF anterior = com;
-            com = new ServiceWrapper<IKBpMarakWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKBpMarakWCF>(servidor, puerto).Channel;
             if (anterior != null) ((IClientChannel)anterior).Abort();
         }
 
