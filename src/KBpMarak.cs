@@ -149,7 +149,7 @@ namespace KBpMarakBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, tempParam); ;
+                return com.AS_DataRequest(ProviderName, tempParam);
             }
             catch (TimeoutException e)
             {
@@ -468,8 +468,7 @@ namespace KBpMarakBD
                 object[] datain;
                 datain = (object[])pDataIN;
 
-                int returnValue = com.GenerarRMT(datain);
-                return returnValue;
+                return com.GenerarRMT(datain);
             }
             catch (FaultException e)
             {
@@ -493,9 +492,9 @@ namespace KBpMarakBD
         {
             try
             {
-                object[] dataout;
-                dataout = (object[])pDataIN;
-                com.AsignaEmpresa(dataout);
+                object[] datain;
+                datain = (object[])pDataIN;
+                com.AsignaEmpresa(datain);
             }
             catch (FaultException e)
             {
